@@ -78,7 +78,7 @@ namespace Ixlelin.UserPanel
                     _XEventArgs.Data["LOOKUP_DATA"] = _UID02130AV.ZZLookup;
                     _XEventArgs.Data["LOOKUP_COLUMN_NAME"] = "ITEM_NO";		//K01
                     _UID02130AV.ZZPanels["UID02130A", "lookup"] = _UID02130AV.ZZLookup;
-                    _UID02130AV.ZZPanels["UID02130A", "column"] = _UID02130AV.ZZLookup;
+                    _UID02130AV.ZZPanels["UID02130A", "column"] = _UID02130AV.ZZWebOption;
                 }
             }
             else if (cDefined_Code == "PICKUP")
