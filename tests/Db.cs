@@ -1,5 +1,9 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Web;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -13,6 +17,13 @@ namespace Security.Tests
         static Db()
         {
             AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Security.Tests.dll.config"));
+            // Mono's HttpRuntime puts in place a web configuration, which finds no Web.config
+            // outside a host: the test's own configuration is put back.
+            FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            ConfigurationManager.AppSettings.Get(0);
+            object own = system.GetValue(null);
+            RuntimeHelpers.RunClassConstructor(typeof(HttpRuntime).TypeHandle);
+            system.SetValue(null, own);
         }
 
         private static string File { get { return Path.Combine((string)AppDomain.CurrentDomain.GetData("DataDirectory"), "Security.db"); } }
