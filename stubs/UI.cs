@@ -63,16 +63,18 @@ namespace Ixlelin.Framework.UI
         public WebBrowser Browser;
         protected string InputType = "text";
 
-        /// <summary>Fields that can't be edited still post their value (readonly).</summary>
-        internal void Render(HtmlTextWriter w, bool editable, StreamContext trans)
+        /// <summary>Fields that can't be edited still post their value (readonly); a new record
+        /// clears the record's fields ("fld"), not the authorised ones ("auth").</summary>
+        internal void Render(HtmlTextWriter w, string viewStatus, bool auth, StreamContext trans)
         {
+            bool editable = !auth && Window.In(STATUS_CODE, viewStatus);
             if (STATUS_CODE == "HIDDEN")
             {
                 w.Write(Window.Hidden(Name, Text));
                 return;
             }
             w.Write("<td><label for=\"" + Name + "\"" + (Compulsory ? " class=\"compulsory\">" : ">") + Window.E(Caption) + (Compulsory ? " *" : "")
-                + "</label></td><td><input class=\"fld\" type=\"" + InputType + "\" id=\"" + Name + "\" name=\"" + Name + "\" value=\"" + Window.E(Text) + "\""
+                + "</label></td><td><input class=\"" + (auth ? "auth" : "fld") + "\" type=\"" + InputType + "\" id=\"" + Name + "\" name=\"" + Name + "\" value=\"" + Window.E(Text) + "\""
                 + (Length > 0 ? " maxlength=\"" + Length + "\"" : "") + (editable ? "" : " readonly")
                 + (OnBlurEvents != "" ? " onblur=\"" + Window.E(OnBlurEvents) + "\"" : "")
                 + (Browser != null && editable ? " list=\"" + Name + "_list\">" : ">"));
@@ -112,7 +114,7 @@ namespace Ixlelin.Framework.UI
             {
                 if (c.NEW_LINE && !first && c.STATUS_CODE != "HIDDEN") w.Write("</tr><tr>");
                 first = false;
-                c.Render(w, !_Auth.Contains(c) && Window.In(c.STATUS_CODE, viewStatus), trans);
+                c.Render(w, viewStatus, _Auth.Contains(c), trans);
             }
             w.Write("</tr></table>");
         }
