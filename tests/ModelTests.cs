@@ -83,6 +83,7 @@ namespace Security.Tests
             UID02130AE none = Retrieve(model, "LOOKUP", null, "UOMMKTM.ITEM_NO", "KG");
             Assert.Equal("Unproven", none.DATA_STATUS_CODE);
             Assert.Empty(none.Exceptions);
+            Assert.Equal("Unproven", Retrieve(model, "LOOKUP", null, "UOMMKTM.ITEM_NO", "%").DATA_STATUS_CODE);
         }
 
         [Fact]
@@ -147,6 +148,8 @@ namespace Security.Tests
             args.Data["V1"] = "A00";
             args.Data["T2"] = "ITEM_NAME01";
             args.Data["V2"] = "u";
+            args.Data["T3"] = "ZSECURITY_CODE1";
+            args.Data["V3"] = "none";
             Wxf wxf = Model().Search(args, Entity("")).Wxf;
             VContexts row = Assert.Single(wxf.Rows);
             Assert.Equal("Nut", row["ITEM_NAME01"]);

@@ -92,6 +92,19 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void Grid_ShowsAPageAtATime()
+        {
+            Db.Exec("INSERT INTO UOMMKTM (ITEM_NO, UOM_CODE, MK_UOM_CODE) SELECT 'C' || a.UOM_CODE || b.UOM_CODE, 'PCS', 'BOX' FROM UOMTBLM a, UOMTBLM b");
+            Open("ZZLiveBlock=DEMO");
+            Assert.Equal(15, GridRows);
+            Assert.Contains("page('Wxf',2)", _Page);
+            Post("RETRIEVE;", "VIEW", "Wxf_PAGE", "2");
+            Assert.Equal(new[] { "A001", "2" }, new[] { Field("Txt_UOMMKTM_ITEM_NO"), Field("Wxf_PAGE") });
+            Assert.Equal(4, GridRows);
+            Assert.DoesNotContain("page('Wxf',3)", _Page);
+        }
+
+        [Fact]
         public void Pickup_ShowsAndMarksTheChosenRow()
         {
             Open("ZZLiveBlock=DEMO");
