@@ -217,11 +217,8 @@ namespace Ixlelin.Framework.UI
             if (_More) _Wxf.Rows.RemoveAt(PageSize);
         }
 
-        internal void Render(HtmlTextWriter w)
+        internal void Render(HtmlTextWriter w, ZZCaptions captions)
         {
-            ZZCaptions captions = new ZZCaptions();
-            captions.DbName = DbName;
-            captions.LoadCaption();
             w.Write(Window.Hidden(Name + "_PAGE", Page.ToString()) + "<table class=\"grid\"><tr>");
             foreach (AttributeMapping a in _Wxf.Columns) w.Write("<th>" + Window.E(captions.Caption(UID_CODE, "lbl_" + a.Name)) + "</th>");
             foreach (VContexts r in _Wxf.Rows)
@@ -294,18 +291,18 @@ function page(n,p){document.forms[0][n+'_PAGE'].value=p;post('RETRIEVE;','VIEW')
                 w.Write("<input type=\"button\" value=\"" + E(b["CAPTION"]) + "\" onclick=\"post('" + E(b["EVENT_ARGS"]) + "','" + E(b["EVENT_STATUS"]) + "')\">");
             w.Write("</div>");
             _Lookup?.Render(w);
+            ZZCaptions captions = new ZZCaptions();
+            captions.DbName = DbName;
+            captions.LoadCaption();
             if (Exceptions.Count > 0)
             {
-                ZZCaptions captions = new ZZCaptions();
-                captions.DbName = DbName;
-                captions.LoadCaption();
                 w.Write("<ul class=\"exceptions\">");
                 foreach (LogisticException x in Exceptions)
                     w.Write("<li>" + E(captions.Caption(UID_CODE, "lbl_" + x.Name)) + ": " + E(x.Logistic) + " " + E(x.Refx) + "</li>");
                 w.Write("</ul>");
             }
             foreach (XForm f in _Forms) f.Render(w, VIEW_STATUS_CODE, Trans);
-            foreach (WebCellsPanel g in _Grids.Where(g => In(g.STATUS_CODE, VIEW_STATUS_CODE))) g.Render(w);
+            foreach (WebCellsPanel g in _Grids.Where(g => In(g.STATUS_CODE, VIEW_STATUS_CODE))) g.Render(w, captions);
             w.Write("</form></body></html>");
         }
     }
