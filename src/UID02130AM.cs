@@ -293,7 +293,7 @@ namespace Ixlelin.UserPanel
             zzql.Make();
             QueryRows oRows = new QueryRows(this.Trans);
             oRows.CommandText = zzql.SQLStatement;
-            oRows.Top = 10;
+            oRows.Top = objEventArgs.Top;
             oRows.Open();
             Wxf _Wxf = new Wxf();
             _Wxf.XDeclareStart();
@@ -501,7 +501,6 @@ namespace Ixlelin.UserPanel
                 return _Entity;
             }
             UOMMKTMEntity objEntity = objUOMMKTMContainer[0];
-            ZZTrace.IXLELIN_DEBUG_LOG = true;
             _Entity.ITEM_NO = objEntity.ITEM_NO;
             _Entity.UOM_CODE = objEntity.UOM_CODE;
             _Entity.MK_UOM_CODE = objEntity.MK_UOM_CODE;
@@ -516,6 +515,7 @@ namespace Ixlelin.UserPanel
             _Entity.USECURITY_CODE4 = objEntity.ZSECURITY_CODE4;
             _Entity.USECURITY_CODE5 = objEntity.ZSECURITY_CODE5;
             _Entity.USECURITY_CODE6 = objEntity.ZSECURITY_CODE6;
+            _Entity.USECURITY_RIGHT = objEntity.ZSECURITY_RIGHT;
             ///料號→品名、規格
             ZZTrace.Debug(ZFILE_NAME, "_Entity.ITEM_NO=" + _Entity.ITEM_NO);
             if (!Util.IsNullOrEmpty(_Entity.ITEM_NO))
@@ -610,6 +610,7 @@ namespace Ixlelin.UserPanel
             _Entity.USECURITY_CODE4 = objEntity.ZSECURITY_CODE4;
             _Entity.USECURITY_CODE5 = objEntity.ZSECURITY_CODE5;
             _Entity.USECURITY_CODE6 = objEntity.ZSECURITY_CODE6;
+            _Entity.USECURITY_RIGHT = objEntity.ZSECURITY_RIGHT;
 
             objEntity.ITEM_NO = _Entity.ITEM_NO;
 
@@ -705,6 +706,7 @@ namespace Ixlelin.UserPanel
             objCondition.Equals("ITEM_NO", _Entity.ITEM_NO);
             objCondition.Equals("UOM_CODE", _Entity.UOM_CODE);
             objCondition.Equals("MK_UOM_CODE", _Entity.MK_UOM_CODE);
+            _DataPermission.TABLE_NAME = "UOMMKTM";
             _DataPermission.UpdateCondition(objCondition);
             EntityObject objEntity = Trans.RetrieveEntity(objRetrieveEntity);
             if (objEntity != null)
@@ -761,6 +763,7 @@ namespace Ixlelin.UserPanel
                     _Entity.USECURITY_CODE4 = _Data.ZSECURITY_CODE4;
                     _Entity.USECURITY_CODE5 = _Data.ZSECURITY_CODE5;
                     _Entity.USECURITY_CODE6 = _Data.ZSECURITY_CODE6;
+                    _Entity.USECURITY_RIGHT = _Data.ZSECURITY_RIGHT;
                     _Entity.DATA_STATUS_CODE = "Verified";
 
                     #endregion

@@ -578,6 +578,8 @@ _WebOption.Add("UOMMKTM.MK_UOM_CODE", _Captions.Caption(UID_CODE, "lbl_MK_UOM_CO
 			oZZBTNS.Process();
 			
 			oWindow.AddToolBar(objWebBTNS);
+			oWindow.AddToolBar(oZZBTNSVFS.XWebBTNS);
+			oWindow.AddToolBar(oZZBTNS.XWebBTNS);
 			
             //New created item editon..
 			objUOMMKTM_USTAGE_CODE.Text = ZZVIEW_STAGEU_CODE;

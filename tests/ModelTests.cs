@@ -178,7 +178,8 @@ namespace Security.Tests
                 + "INSERT INTO ZZDATARIGHT (LOGON_ID, TABLE_NAME, SECURITY_CODE1, SECURITY_RIGHT) VALUES ('BOB', 'UOMMKTM', 'US', 10);"
                 + "UPDATE UOMMKTM SET ZSECURITY_RIGHT = 20 WHERE ITEM_NO = 'A002'");
             UID02130AM model = Model("BOB");
-            Assert.Equal("A002", Retrieve(model, "FIRST").ITEM_NO);
+            UID02130AE first = Retrieve(model, "FIRST");
+            Assert.Equal(new[] { "A002", "20" }, new[] { first.ITEM_NO, first.USECURITY_RIGHT.ToString() });
             Assert.Equal("ITEM_NO:DataEOF", Refusal(Retrieve(model, "NEXT", Entity("A002"))));
             Assert.Equal("ITEM_NO:DataNotFd", Refusal(model.Update(Entity("A002", "PCS", "CTN", 3))));
             Assert.Equal("ITEM_NO:DataNotFd", Refusal(model.Delete(Entity("A002", "PCS", "CTN"))));

@@ -52,14 +52,16 @@ namespace Security.Tests
         [Fact]
         public void Open_ShowsCaptionsFieldsCustomFieldSecurityToolbarAndGrid()
         {
-            Db.Exec("INSERT INTO ZZCDF (UID_CODE, CDF_CODE, CDF_TP_CODE, CDF_LENGTH, CDF_NAME01, ORDINAL) VALUES ('UID02130A', 'COLOR', 'C', 10, 'Colour', 108000)");
+            Db.Exec("INSERT INTO ZZCDF (UID_CODE, CDF_CODE, CDF_TP_CODE, CDF_LENGTH, CDF_NAME01, ORDINAL) VALUES ('UID02130A', 'COLOR', 'C', 10, 'Colour', 108000);"
+                + "INSERT INTO ZZBTN (BTNS_CODE, ORDINAL, BTN_CLASS_CODE, CAPTION, EVENT_ARGS, EVENT_STATUS, VIEW_STATUS) VALUES"
+                + " ('UID02130A_FUNS', 1, 'FUNS', 'Label', 'PRINT;LABEL', 'VIEW', 'VIEW'), ('ADVANCE', 1, 'PRINT', 'Print', 'PRINT;LIST', 'VIEW', 'VIEW')");
             Open("ZZLiveBlock=DEMO");
             Assert.Equal(new[] { "A001", "Bolt", "100" }, new[] { Field("Txt_UOMMKTM_ITEM_NO"), Field("Txt_VARIABLE_ITEM_NAME01"), Field("Txt_UOMMKTM_UOM_XCHG") });
             Assert.Contains(">Market unit *</label>", _Page);
             Assert.Contains(">Colour</label>", _Page);
             Assert.Equal("", Field("Txt_CDF_COLOR"));
             Assert.Equal("TW", Field("Txt_UOMMKTM_USECURITY_CODE1"));
-            Assert.Equal("First,Prev,Next,Last,Add,Edit,Delete", Buttons);
+            Assert.Equal("First,Prev,Next,Last,Add,Edit,Delete,Label,Print", Buttons);
             Assert.Equal(3, GridRows);
             Db.Exec("DELETE FROM ZZDOCSRIGHT WHERE RIGHT_CODE = 'SECURITY_CODE'");
             Open("ZZLiveBlock=DEMO");
