@@ -357,7 +357,6 @@ namespace Ixlelin.UserPanel
             _UID02130AV.OnInit(objHttpContext);
 
             this.DbName = _UID02130AV.DbName;
-            this.DbName = _UID02130AV.DbName;
             base.ZZEventArgs = _UID02130AV.ZZEventArgs;
             base.ZZVIEW_STATUS_CODE = _UID02130AV.ZZVIEW_STATUS_CODE;
 
