@@ -318,7 +318,7 @@ namespace Ixlelin.UserPanel
                     if (xZZColumn.PK_COLUMN_BIT)
                     {
                         if (oPK != "") { oPK += "|"; }
-                        oPK += Ixlelin.Framework.Util.ZZGeneral.Base64Encoder(oABT.ColumnName + "=" + oValue);
+                        oPK += ZZGeneral.Base64Encoder(oABT.ColumnName + "=" + oValue);
                     }
                     i++;
                 }
@@ -875,7 +875,7 @@ namespace Ixlelin.UserPanel
 
         #endregion
 
-        public UID02130AE UserDefine(XEventArgs cMethod, UID02130AE _Entity)
+        public UID02130AE UserDefine(XEventArgs objEventArgs, UID02130AE _Entity)
         {
             return _Entity;
         }
