@@ -202,7 +202,6 @@ namespace Ixlelin.UserPanel
 
 			_Convert.ZZLiveBlock = ZZLiveBlock;
 			_Convert.Trans = Trans;
-			_Captions=new ZZCaptions() ;
 			_Captions.DbName = DbName;
 			_DocsPermission.Trans = Trans;
 
@@ -294,9 +293,6 @@ _WebOption.Add("UOMMKTM.MK_UOM_CODE", _Captions.Caption(UID_CODE, "lbl_MK_UOM_CO
 			objUOMMKTM_ITEM_NO.UGET_CODE = "UGET0163A";
 			objVARIABLE_ITEM_NAME01.Name = "Txt_VARIABLE_ITEM_NAME01";
 			objVARIABLE_ITEM_NAME01.OnBlurEvents = "";
-			// Each custom field is built as a date box for type "D", a check box for "L", a float
-			// box for "N" and a text box for any other type code, so a new type code falls through
-			// to plain text unless a branch is added here.
 			objVARIABLE_ITEM_NAME01.Length = 40;
 			objVARIABLE_ITEM_NAME01.Height = 0;
 			objVARIABLE_ITEM_NAME01.Decimal_Point = 0;
@@ -377,6 +373,9 @@ _WebOption.Add("UOMMKTM.MK_UOM_CODE", _Captions.Caption(UID_CODE, "lbl_MK_UOM_CO
 			objUOMMKTM_UOM_XCHG.LINE_REVEAL = false;
 			oXForm.AddObject(objUOMMKTM_UOM_XCHG);
             oZZCDF.Process();
+            // Each custom field is built as a date box for type "D", a check box for "L", a float
+            // box for "N" and a text box for any other type code, so a new type code falls through
+            // to plain text unless a branch is added here.
             foreach (VContexts _context in oZZCDF.ZZCDFS)
             {
                 AComponent _AComponent;
@@ -495,7 +494,6 @@ _WebOption.Add("UOMMKTM.MK_UOM_CODE", _Captions.Caption(UID_CODE, "lbl_MK_UOM_CO
 			// XUID_CODE field, whatever the entity holds.
 			objUOMMKTM_XUID_CODE.Text = "UID02130A";
 			oXForm.AuthObject(objUOMMKTM_XUID_CODE);
-            _Captions.Caption(UID_CODE, "lbl_XUID_CODE");
             
 			// Dependencies are attached after every field, including the custom ones, has been
 			// added, so they can refer to any field on the form.
